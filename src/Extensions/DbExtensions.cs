@@ -4,8 +4,6 @@ using BRIVELIN.Common.Base.Models;
 using BRIVELIN.EntityFrameworkCore.DbContexts;
 using BRIVELIN.EntityFrameworkCore.Extensions;
 using System;
-using BRIVELIN.Base.Log;
-using BRIVELIN.EntityFrameworkCore.Interceptors;
 using Pomelo.EntityFrameworkCore.MySql.Infrastructure;
 using BRIVELIN.AspNetCore.Mvc.Extensions;
 

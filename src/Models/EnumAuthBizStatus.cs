@@ -1,5 +1,3 @@
-using BRIVELIN.Common.Base.Enumeration;
-
 namespace BRIVELIN.Common.Web.Models
 {
     /// <summary>

@@ -3,7 +3,6 @@ using BRIVELIN.Common.Web.Models;
 using BRIVELIN.Common.Web.Models.Entitys;
 using BRIVELIN.Core.Dependency;
 using BRIVELIN.Core.Domain;
-using BRIVELIN.Core.SecurityModel;
 
 namespace BRIVELIN.Common.Web.Services.Interface
 {
