@@ -25,5 +25,5 @@ public static class AppConst
     public static string ERPXCXAppId(Guid orgId) => $"erp_xcx_appid:{orgId}";
 
     private static string TenantConnectionString(string name, Guid tenantId) =>
-        string.Format(Configuration.GetConnectionString(name) ?? throw new InvalidOperationException($"ConnectionStrings:{name} is not configured"), tenantId);
+        string.Format(Configuration.GetConnectionString(name)!, tenantId);
 }
