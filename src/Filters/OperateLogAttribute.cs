@@ -75,8 +75,6 @@ public class OperateLogAttribute : ActionFilterAttribute
    
     public override async Task OnResultExecutionAsync(ResultExecutingContext context, ResultExecutionDelegate next)
     {
-        object operateLogObj = null;
-
         // 先保存结果,因为后边过滤器可能会更改结果,导致获取不到显示结果
         // 你可以在这里将结果写入数据库
         var objectResult = context.Result as ObjectResult;
@@ -84,7 +82,7 @@ public class OperateLogAttribute : ActionFilterAttribute
         var jsonResult = context.Result as JsonResult;
         if (objectResult != null || contentResult != null || jsonResult != null)
         {
-            if (context.HttpContext.Items.TryGetValue(OPERATE_LOG_KEY, out operateLogObj))
+            if (context.HttpContext.Items.TryGetValue(OPERATE_LOG_KEY, out var operateLogObj))
             {
                 if (operateLogObj is ERPOperateLog operateLog)
                 {
