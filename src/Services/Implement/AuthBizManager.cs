@@ -86,7 +86,7 @@ WHERE usr.store_id=@storeId AND menu.model=@authModule AND menu.serial_no=@actio
         };
 
         //1.得到授权相关角色用户
-        var canAuditRoleUserInfoList = GetCanAuditRoleUserInfoList(storeId, authModule, bizType).ToList();
+        var canAuditRoleUserInfoList = GetCanAuditRoleUserInfoList(storeId, authModule, bizType);
         //如果当前人员有权限 -》直接授权
         if (canAuditRoleUserInfoList.Any(x => x.Item1 == currentUser.UserId))
         {
