@@ -137,8 +137,8 @@ WHERE usr.store_id=@storeId AND menu.model=@authModule AND menu.serial_no=@actio
         }
 
         //检查授权权限
-        var requestStoreId = _repository.ExecuteSqlScalar<long>($"SELECT store_id FROM tb_sys_user WHERE id = {currentLoginUser.UserId}");
-        if (request.store_id != requestStoreId)
+        var currentUserStoreId = _repository.ExecuteSqlScalar<long>($"SELECT store_id FROM tb_sys_user WHERE id = {currentLoginUser.UserId}");
+        if (request.store_id != currentUserStoreId)
         {
             return CallResult.Fail("非当前门店账号不可授权");
         }
