@@ -35,7 +35,7 @@ public class AuthBizManager : IAuthBizManager, IDependency
         _logger = logger;
     }
 
-    string GetAuthCode(string key)
+    string GetAuthCodeRedisKey(string key)
     {
         return $"auth_code:{key}";
     }
@@ -117,8 +117,8 @@ WHERE usr.store_id=@storeId AND menu.model=@authModule AND menu.serial_no=@actio
         }
 
         var key = Guid.NewGuid().ToString("N");
-        _redisClient.Set(GetAuthCode(key), authBizLog, TimeSpan.FromMinutes(30));
-        _redisClient.Set(GetAuthCode(authBizLog.id.ToString()), key, TimeSpan.FromMinutes(30));
+        _redisClient.Set(GetAuthCodeRedisKey(key), authBizLog, TimeSpan.FromMinutes(30));
+        _redisClient.Set(GetAuthCodeRedisKey(authBizLog.id.ToString()), key, TimeSpan.FromMinutes(30));
         return key;
     }
 
@@ -172,19 +172,19 @@ WHERE usr.id=@userId AND menu.model=@authModule AND menu.serial_no=@action",
         authBizLog.auth_ip = ip;
         _authBizLogOtherRepository.Update(authBizLog, true);
 
-        _redisClient.Set(GetAuthCode(request.key), authBizLog, TimeSpan.FromMinutes(30));
+        _redisClient.Set(GetAuthCodeRedisKey(request.key), authBizLog, TimeSpan.FromMinutes(30));
         return CallResult.Ok();
     }
 
     public CallResult<AuthBizLog> GetAuthRequest(long authLogId)
     {
-        var key = _redisClient.Get(GetAuthCode(authLogId.ToString()));
+        var key = _redisClient.Get(GetAuthCodeRedisKey(authLogId.ToString()));
         if (string.IsNullOrWhiteSpace(key))
         {
             return CallResult.Fail<AuthBizLog>("授权请求已过期或不存在");
         }
 
-        var authBizLog = _redisClient.Get<AuthBizLog>(GetAuthCode(key));
+        var authBizLog = _redisClient.Get<AuthBizLog>(GetAuthCodeRedisKey(key));
         if (authBizLog == null)
         {
             return CallResult.Fail<AuthBizLog>("授权请求已过期或不存在");
@@ -201,7 +201,7 @@ WHERE usr.id=@userId AND menu.model=@authModule AND menu.serial_no=@action",
             return null;
         }
 
-        var authBizLog = _redisClient.Get<AuthBizLog>(GetAuthCode(key));
+        var authBizLog = _redisClient.Get<AuthBizLog>(GetAuthCodeRedisKey(key));
         return authBizLog == null ? null : authBizLog.id;
     }
 
@@ -213,7 +213,7 @@ WHERE usr.id=@userId AND menu.model=@authModule AND menu.serial_no=@action",
             return CallResult.Fail<long>("授权代码为空");
         }
 
-        var authBizLog = _redisClient.Get<AuthBizLog>(GetAuthCode(key));
+        var authBizLog = _redisClient.Get<AuthBizLog>(GetAuthCodeRedisKey(key));
         if (authBizLog == null)
         {
             return CallResult.Fail<long>("授权请求已过期");
