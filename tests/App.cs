@@ -2,6 +2,7 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using BRIVELIN.Common.Base.Models;
+using BRIVELIN.Common.Web.Models;
 using Dapper;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -50,8 +51,8 @@ public class App : WebApplicationFactory<Program>
 INSERT INTO tb_sys_user (id, store_id, mp_open_id) VALUES (@till, @store, NULL), (@supervisor, @store, @openId);
 INSERT INTO tb_sys_user_role (sysuser_id, role_id) VALUES (@supervisor, @role);
 INSERT INTO tb_sys_role_menu_rel (role_id, menu_id) VALUES (@role, @menu);
-INSERT INTO tb_sys_model_menu (id, model, serial_no) VALUES (@menu, 3, 'SaleOrderGoodsReturn');",
-            new { store, till, supervisor, role, menu, openId = $"open-{supervisor}" });
+INSERT INTO tb_sys_model_menu (id, model, serial_no) VALUES (@menu, @module, @action);",
+            new { store, till, supervisor, role, menu, openId = $"open-{supervisor}", module = EnumAuthModule.书店POS, action = EnumAuthBizType.SaleOrderGoodsReturn.ToString() });
         return (store, till, supervisor);
     }
 

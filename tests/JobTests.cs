@@ -6,6 +6,8 @@ using System.Text.Json;
 using BRIVELIN.AspNetCore.Mvc.Extensions;
 using BRIVELIN.Common.Base.Models;
 using BRIVELIN.Common.Web.Extensions;
+using BRIVELIN.Common.Web.Models;
+using BRIVELIN.Core.Domain;
 using BRIVELIN.EntityFrameworkCore.DbContexts;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
@@ -26,7 +28,7 @@ public class JobTests : IClassFixture<App>
     }
 
     private static async Task<string> Create(HttpClient client, long store) =>
-        await (await client.PostAsync($"/Create?storeId={store}&module=3&bizType=1&content=return", null)).Content.ReadAsStringAsync();
+        await (await client.PostAsync($"/Create?storeId={store}&module={EnumAuthModule.书店POS}&bizType={EnumAuthBizType.SaleOrderGoodsReturn}&content=return", null)).Content.ReadAsStringAsync();
 
     private static async Task<long> IdOf(HttpClient client, string key) => long.Parse(await client.GetStringAsync($"/KeyToId?key={key}"));
 
@@ -50,18 +52,18 @@ public class JobTests : IClassFixture<App>
         return (store, till, supervisor, tillClient, await _app.SignIn(supervisor), key, await IdOf(tillClient, key));
     }
 
-    private int Status(long id) => _app.Erp<int>("SELECT auth_status FROM erp_auth_biz_log WHERE id = @id", new { id });
+    private EnumAuthBizStatus Status(long id) => _app.Erp<EnumAuthBizStatus>("SELECT auth_status FROM erp_auth_biz_log WHERE id = @id", new { id });
 
     [Fact]
     public async Task Create_PendingAndPushedToTheSupervisors_OrAuthorizedAtOnce()
     {
         var r = await Request();
-        Assert.Equal(1, Status(r.Id));
+        Assert.Equal(EnumAuthBizStatus.待授权, Status(r.Id));
         Assert.Contains(_app.Log.Lines, line => line.Contains($"open-{r.Supervisor}") && line.Contains($"id={r.Id}"));
         Assert.InRange(RedisHelper.Ttl($"auth_code:{r.Key}"), 1, 1800);
 
         var own = await IdOf(r.SupervisorClient, await Create(r.SupervisorClient, r.Store));
-        Assert.Equal(2, Status(own));
+        Assert.Equal(EnumAuthBizStatus.已授权, Status(own));
         Assert.Equal(r.Supervisor, _app.Erp<long>("SELECT auth_user_id FROM erp_auth_biz_log WHERE id = @own", new { own }));
     }
 
@@ -69,26 +71,26 @@ public class JobTests : IClassFixture<App>
     public async Task Audit_AuthorizesOrRefuses()
     {
         var r = await Request();
-        Assert.True((await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status=2")).GetProperty("success").GetBoolean());
-        Assert.Equal(2, Status(r.Id));
-        Assert.Equal(2, (await Get(r.TillClient, $"/Get?id={r.Id}")).GetProperty("data").GetProperty("auth_status").GetInt32());
+        Assert.True((await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已授权}")).GetProperty("success").GetBoolean());
+        Assert.Equal(EnumAuthBizStatus.已授权, Status(r.Id));
+        Assert.Equal(EnumAuthBizStatus.已授权, (await Get(r.TillClient, $"/Get?id={r.Id}")).GetProperty("data").GetProperty("auth_status").Deserialize<EnumAuthBizStatus>());
 
         var refused = await IdOf(r.TillClient, await Create(r.TillClient, r.Store));
-        await Post(r.SupervisorClient, $"/Audit?id={refused}&status=3&reason=no");
-        Assert.Equal("no", _app.Erp<string>("SELECT reason FROM erp_auth_biz_log WHERE id = @refused AND auth_status = 3", new { refused }));
+        await Post(r.SupervisorClient, $"/Audit?id={refused}&status={EnumAuthBizStatus.已拒绝}&reason=no");
+        Assert.Equal("no", _app.Erp<string>("SELECT reason FROM erp_auth_biz_log WHERE id = @refused AND auth_status = @status", new { refused, status = EnumAuthBizStatus.已拒绝 }));
     }
 
     [Fact]
     public async Task Audit_RefusedForAnotherStoreNoPermissionHandledOrUnknown()
     {
         var r = await Request();
-        Assert.Equal("非当前门店账号不可授权", Message(await Post(await _app.SignIn(_app.Store().Supervisor), $"/Audit?id={r.Id}&status=2")));
-        Assert.Equal("当前账号无授权权限", Message(await Post(r.TillClient, $"/Audit?id={r.Id}&status=2")));
-        Assert.Equal(1, Status(r.Id));
+        Assert.Equal("非当前门店账号不可授权", Message(await Post(await _app.SignIn(_app.Store().Supervisor), $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已授权}")));
+        Assert.Equal("当前账号无授权权限", Message(await Post(r.TillClient, $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已授权}")));
+        Assert.Equal(EnumAuthBizStatus.待授权, Status(r.Id));
 
-        await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status=3");
-        Assert.Equal("授权请求已处理", Message(await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status=2")));
-        Assert.Equal("授权请求已过期或不存在", Message(await Post(r.SupervisorClient, "/Audit?id=-1&status=2")));
+        await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已拒绝}");
+        Assert.Equal("授权请求已处理", Message(await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已授权}")));
+        Assert.Equal("授权请求已过期或不存在", Message(await Post(r.SupervisorClient, $"/Audit?id=-1&status={EnumAuthBizStatus.已授权}")));
     }
 
     [Fact]
@@ -104,13 +106,13 @@ public class JobTests : IClassFixture<App>
     public async Task Check_FollowsTheRequest()
     {
         var r = await Request();
-        Assert.Equal(202, (await Get(r.TillClient, $"/Check?key={r.Key}")).GetProperty("code").GetInt32());
-        await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status=2");
+        Assert.Equal(EnumStateCode.polling, (await Get(r.TillClient, $"/Check?key={r.Key}")).GetProperty("code").Deserialize<EnumStateCode>());
+        await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已授权}");
         Assert.Equal(r.Supervisor, (await Get(r.TillClient, $"/Check?key={r.Key}")).GetProperty("data").GetInt64());
 
         var refused = await Create(r.TillClient, r.Store);
-        await Post(r.SupervisorClient, $"/Audit?id={await IdOf(r.TillClient, refused)}&status=3");
-        Assert.Equal(401, (await Get(r.TillClient, $"/Check?key={refused}")).GetProperty("code").GetInt32());
+        await Post(r.SupervisorClient, $"/Audit?id={await IdOf(r.TillClient, refused)}&status={EnumAuthBizStatus.已拒绝}");
+        Assert.Equal(EnumStateCode.unauthorized, (await Get(r.TillClient, $"/Check?key={refused}")).GetProperty("code").Deserialize<EnumStateCode>());
     }
 
     [Fact]
@@ -147,7 +149,7 @@ public class JobTests : IClassFixture<App>
         Assert.Equal("授权信息不存在", Message(await Post(r.TillClient, "/SaleReturn", Amount(200))));
         Assert.True((await Post(r.TillClient, "/SaleReturn", Amount(50))).GetProperty("success").GetBoolean());
 
-        await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status=2");
+        await Post(r.SupervisorClient, $"/Audit?id={r.Id}&status={EnumAuthBizStatus.已授权}");
         r.TillClient.DefaultRequestHeaders.Add("BL-AUTH-CODE", r.Key);
         Assert.True((await Post(r.TillClient, "/SaleReturn", Amount(200))).GetProperty("success").GetBoolean());
         Assert.Equal("授权请求已被使用", Message(await Post(r.TillClient, "/SaleReturn", Amount(200))));
